@@ -92,7 +92,7 @@ public static class Game
             case "retry":
                 foreach(var button in Object.FindObjectsOfType<SceneLoader_retry>()){
                     button.LoadScene();
-                    Play(FrameLength);
+                    Play(2 * FrameLength);
                 }
                 return true;
         }
