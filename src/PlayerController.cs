@@ -198,21 +198,21 @@ public class PlayerController : MonoBehaviour
 
     protected void LoseHealth()
     {
-        // Game over loads only on a hit taken at zero health, so health 0 still survives one more
-        // hit.
+        // Game over loads on the hit that takes health to zero.
         if(_currentHealth > 0)
         {
             _currentHealth--;
             healthSlider.value = _currentHealth;
-        } else if(_currentHealth <= 0){
+        }
+        if(_currentHealth <= 0){
             SceneManager.LoadScene("GameOver");
         }
     }
 
     protected void GainHealth()
     {
-        // Health is never capped at maxHealth and cannot rise from zero.
-        if(_currentHealth > 0)
+        // Health is capped at maxHealth and cannot rise from zero.
+        if(_currentHealth > 0 && _currentHealth < maxHealth)
         {
             _currentHealth++;
             healthSlider.value = _currentHealth;

@@ -110,7 +110,7 @@ public class JobTests
     }
 
     [Theory]
-    [InlineData("Food", 4f, "hasCollected")]
+    [InlineData("Food", 3f, "hasCollected")]
     [InlineData("Play", 3f, "hasCollected")]
     [InlineData("Chill", 3f, "hasCollected")]
     [InlineData("Activity", 3f, "hasCollected")]
@@ -132,15 +132,14 @@ public class JobTests
     }
 
     [Fact]
-    public void AtZeroHealthFoodDoesNotHealAMiserooEndsTheGameAndRetryStartsAfresh()
+    public void FoodHealsAfterAMiserooThreeMiserooHitsEndTheGameAndRetryStartsAfresh()
     {
         Game.Start();
         Catch("Miseroo");
-        Catch("Miseroo");
-        Catch("Miseroo");
         Catch("Food");
-        Assert.Equal(0f, Player().healthSlider.value);
-        Assert.Equal("1", Player().FoodText.text);
+        Assert.Equal(3f, Player().healthSlider.value);
+        Catch("Miseroo");
+        Catch("Miseroo");
         Catch("Miseroo");
         Assert.StartsWith("GAME OVER", Game.Screen());
         Game.Command("retry");
