@@ -60,7 +60,7 @@ public class BlockBehaviour : MonoBehaviour
     }
 
     public float TileSize{
-        //get the size of the size of the prefab
+        //get the size of the prefab
         get{
             return tile.GetComponent<SpriteRenderer>().sprite.bounds.size.x;
         }

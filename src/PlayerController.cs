@@ -132,7 +132,7 @@ public class PlayerController : MonoBehaviour
         t = 0f;
 
         // Sign turns analogue input into a whole step of -1, 0 or 1 tiles.
-        endPos = new Vector3(startPos.x + System.Math.Sign(input.x)*TileSize, startPos.y + System.Math.Sign(input. y)*TileSize, startPos.z);
+        endPos = new Vector3(startPos.x + System.Math.Sign(input.x)*TileSize, startPos.y + System.Math.Sign(input.y)*TileSize, startPos.z);
 
         while(t < 1f){
             // With walkSpeed 3 one step takes about a third of a second; zero never finishes.
@@ -146,7 +146,7 @@ public class PlayerController : MonoBehaviour
     }
 
     public float TileSize{
-        //get the size of the size of the prefab
+        //get the size of the prefab
         get{
             return tile.GetComponent<SpriteRenderer>().sprite.bounds.size.x;
         }
