@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 // The stand-in's state is static: one class, so the tests run one at a time.
-public class JobTests
+public class GameTests
 {
     static PlayerController Player()
     {
